@@ -1,0 +1,40 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class Actions : MonoBehaviour {
+    public void LoadScene(string name) {
+        StartCoroutine(LoadSceneQ(name));
+    }
+
+    IEnumerator LoadSceneQ(string name) {
+        // Real time keeps counting when timeScale is 0, so the delay still ends in a paused game.
+        yield return CoroutineUtil.WaitForRealSeconds(0.2f);
+        SceneManager.LoadScene(name);
+        yield break;
+    }
+
+    public void Quit() {
+        Application.Quit();
+    }
+
+    /// <summary>
+    /// enable means muted: IsMute stores 1 and the volume drops to 0.
+    /// </summary>
+    public void SetVolume(bool enable) {
+        PlayerPrefs.SetInt("IsMute", enable ? 1 : 0);
+        AudioListener.volume = enable ? 0 : 1;
+    }
+
+    static class CoroutineUtil
+    {
+        public static IEnumerator WaitForRealSeconds(float time)
+        {
+            float start = Time.realtimeSinceStartup;
+            while (Time.realtimeSinceStartup < start + time)
+            {
+                yield return null;
+            }
+        }
+    }
+}
