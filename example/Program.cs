@@ -6,50 +6,40 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
+using static UnityEngine.Object;
+using static Host;
 
-PlayerLoop.sceneBuilder = Host.Build;
+PlayerLoop.sceneBuilder = Build;
 SceneManager.LoadScene("MenuScene");
-Host.Run(0.1f);
-Object.FindObjectOfType<Actions>().SetVolume(true);
-Host.Show("sound toggled");
-Object.FindObjectOfType<Actions>().LoadScene("GameScene");
-Host.Run(0.5f);
-Host.Show("Play");
+Run(0.1f);
+FindObjectOfType<Actions>().SetVolume(true);
+Show("sound toggled");
+FindObjectOfType<Actions>().LoadScene("GameScene");
+Run(0.5f, "Play");
 Input.mouseHeld = true;
 Input.mousePosition = new Vector3(500, 240);
-Host.Run(0.5f);
+Run(0.5f, "pointer held");
 Input.mouseHeld = false;
-Host.Show("pointer held");
 var clamp = GameObject.FindGameObjectsWithTag("Clamp")[0].transform.position;
-Host.Lay(i => new Vector2(clamp.x, clamp.y + 3 - i * 0.15f));
-Host.Run(0.1f);
-Host.Show("tail through a clamp");
+Lay(i => Through(clamp, i));
+Run(0.1f, "tail through a clamp");
 var knob = GameObject.FindGameObjectsWithTag("Knob")[0].transform.position;
-Host.Lay(i => new Vector2(knob.x + 0.3f * MathF.Cos(i * 0.5f), knob.y + 0.3f * MathF.Sin(i * 0.5f)));
-Host.Run(0.1f);
-Host.Show("tail around a knob");
-var jellyfish = Object.FindObjectOfType<Medusa>().transform.position;
-Host.Lay(i => new Vector2(jellyfish.x, jellyfish.y + 3 - i * 0.15f));
-Host.Run(0.1f);
-Host.Show("tail in a jellyfish");
+Lay(i => Around(knob, i));
+Run(0.1f, "tail around a knob");
+Lay(i => Through(FindObjectOfType<Medusa>().transform.position, i));
+Run(0.1f, "tail in a jellyfish");
 Input.PressKey(KeyCode.Escape);
-Host.Run(0.1f);
-Host.Show("Escape");
-Object.FindObjectOfType<MainLogic>().Resume();
-Host.Run(0.1f);
-Host.Show("Resume");
-Object.FindObjectOfType<MainLogic>().Back();
-Host.Run(0.5f);
-Host.Show("Back");
-Object.FindObjectOfType<Actions>().Quit();
+Run(0.1f, "Escape");
+FindObjectOfType<MainLogic>().Resume();
+Run(0.1f, "Resume");
+FindObjectOfType<MainLogic>().Back();
+Run(0.5f, "Back");
+FindObjectOfType<Actions>().Quit();
 Console.WriteLine($"Quit: the app quit is {Application.hasQuit}");
 
 public static class Host
 {
-    /// <summary>
-    /// How near a link's centre must come to an item's to touch it.
-    /// </summary>
+    // How near a link's centre must come to an item's to touch it.
     public const float Reach = 0.35f;
 
     public static void Build(string scene)
@@ -59,7 +49,7 @@ public static class Host
             new GameObject("Menu").AddComponent<Actions>();
             return;
         }
-        new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        new GameObject("Main Camera").AddComponent<Camera>();
         var target = new GameObject("Head Target");
         target.AddComponent<HeadController>();
         var link = new GameObject("Tail") { isPrefab = true };
@@ -81,8 +71,8 @@ public static class Host
         main.AddComponent<NotificationView>().Text = Make<Text>("Notification", false);
         var generator = main.AddComponent<LevelGenerator>();
         generator.enabled = false;
-        GameObject clampItem = Item<Clamp>("Clamp"), knobItem = Item<Knob>("Knob"), jellyfishItem = Item<Medusa>("Untagged");
-        generator.Parts = Enumerable.Range(0, 3).Select(k => Part(k, clampItem, knobItem, jellyfishItem)).ToArray();
+        GameObject[] items = { Item<Clamp, Collider2D>("Clamp"), Item<Knob, Rigidbody2D>("Knob"), Item<Medusa, Collider2D>("Untagged") };
+        generator.Parts = Enumerable.Range(0, 3).Select(k => Part(k, items)).ToArray();
         var logic = main.AddComponent<MainLogic>();
         logic.PlusOneText = Enumerable.Range(0, 3).Select(k => Make<Text>("+1", false).gameObject).ToArray();
         logic.ScoresLabels = new[] { Make<Text>("Scores"), Make<Text>("Finish Scores") };
@@ -101,25 +91,16 @@ public static class Host
         return ui.AddComponent<T>();
     }
 
-    static GameObject Item<T>(string tag) where T : Component, new()
+    static GameObject Item<T, TBody>(string tag) where T : Component, new() where TBody : Component, new()
     {
         var item = new GameObject(typeof(T).Name) { isPrefab = true, tag = tag };
         item.AddComponent<T>();
-        if (tag == "Knob")
-        {
-            item.AddComponent<Rigidbody2D>();
-        }
-        else
-        {
-            item.AddComponent<Collider2D>();
-        }
+        item.AddComponent<TBody>();
         return item;
     }
 
-    /// <summary>
-    /// A level part: a clamp, a knob and a jellyfish, each placed by a PrefabInstantiate.
-    /// </summary>
-    static GameObject Part(int k, params GameObject[] items)
+    // A level part: a clamp, a knob and a jellyfish, each placed by a PrefabInstantiate.
+    static GameObject Part(int k, GameObject[] items)
     {
         var part = new GameObject("Part " + k) { isPrefab = true };
         for (var i = 0; i < items.Length; i++)
@@ -132,73 +113,69 @@ public static class Host
         return part;
     }
 
-    /// <summary>
-    /// Runs the player loop in frames of 0.02 s.
-    /// </summary>
-    public static void Run(float seconds)
+    public static void Run(float seconds, string step = null)
     {
-        for (var frame = 0; frame < seconds * 50; frame++)
+        for (var frame = 0; frame < MathF.Round(seconds * 50); frame++)
         {
             PlayerLoop.Frame(0.02f);
         }
+        if (step != null)
+        {
+            Show(step);
+        }
     }
 
-    /// <summary>
-    /// Does the physics' part: places link i at path(i) and reports the contacts that start and
-    /// end, a trigger with a clamp or jellyfish, a collision with a knob's body.
-    /// </summary>
+    // Does the physics' part: places link i at path(i) and reports the contacts that start and end,
+    // a trigger with a clamp or jellyfish, a collision with a knob's body.
     public static void Lay(Func<int, Vector2> path)
     {
-        var links = Object.FindObjectsOfType<Tail>();
+        var links = FindObjectsOfType<Tail>();
+        var triggers = FindObjectsOfType<Collider2D>().Where(c => !c.GetComponent<Tail>()).ToArray();
+        var bodies = GameObject.FindGameObjectsWithTag("Knob").Select(o => o.GetComponent<Rigidbody2D>()).ToArray();
         for (var i = 0; i < links.Length; i++)
         {
-            links[i].GetComponent<Rigidbody2D>().position = path(i);
+            var link = links[i];
+            link.GetComponent<Rigidbody2D>().position = path(i);
+            Report(link, link.TriggerCollider, triggers.FirstOrDefault(c => Near(c, link)), "Trigger", c => c);
+            Report(link, link.CollisionBody, bodies.FirstOrDefault(b => Near(b, link)), "Collision", b => new Collision2D { rigidbody = b });
         }
-        var triggers = Object.FindObjectsOfType<Collider2D>().Where(c => !c.GetComponent<Tail>()).ToArray();
-        var bodies = GameObject.FindGameObjectsWithTag("Knob").Select(o => o.GetComponent<Rigidbody2D>()).ToArray();
-        foreach (var link in links)
+    }
+
+    static void Report<T>(Tail link, T was, T now, string contact, Func<T, object> message) where T : UnityEngine.Object
+    {
+        if (now != was)
         {
-            var trigger = triggers.FirstOrDefault(c => Near(c, link));
-            if (trigger != link.TriggerCollider)
+            if (was)
             {
-                if (link.TriggerCollider)
-                {
-                    link.SendMessage("OnTriggerExit2D", link.TriggerCollider);
-                }
-                if (trigger)
-                {
-                    link.SendMessage("OnTriggerEnter2D", trigger);
-                }
+                link.SendMessage($"On{contact}Exit2D", message(was));
             }
-            var body = bodies.FirstOrDefault(b => Near(b, link));
-            if (body != link.CollisionBody)
+            if (now)
             {
-                if (link.CollisionBody)
-                {
-                    link.SendMessage("OnCollisionExit2D", new Collision2D { rigidbody = link.CollisionBody });
-                }
-                if (body)
-                {
-                    link.SendMessage("OnCollisionEnter2D", new Collision2D { rigidbody = body });
-                }
+                link.SendMessage($"On{contact}Enter2D", message(now));
             }
         }
     }
+
+    // Link i on a line down through the item, link 20 at its centre, 0.15 apart.
+    public static Vector2 Through(Vector3 item, int i) => new Vector2(item.x, item.y + 3 - i * 0.15f);
+
+    // Link i on a circle of radius 0.3 round the item, turning 0.5 radians a link.
+    public static Vector2 Around(Vector3 item, int i) => new Vector2(item.x + 0.3f * MathF.Cos(i * 0.5f), item.y + 0.3f * MathF.Sin(i * 0.5f));
 
     static bool Near(Component item, Component link) => Vector2.Distance(item.transform.position, link.transform.position) < Reach;
 
     public static void Show(string step)
     {
-        var shown = SceneManager.GetActiveScene().name;
-        var logic = Object.FindObjectOfType<MainLogic>();
+        var logic = FindObjectOfType<MainLogic>();
+        var game = "";
         if (logic)
         {
-            var head = Object.FindObjectOfType<Head>();
-            var notice = Object.FindObjectOfType<NotificationView>().Text;
-            shown += $" | head at {head.transform.position}, line of {head.GetComponent<LineRenderer>().positionCount} points"
-                + $" | scores label \"{logic.ScoresLabels[0].text}\" | lives {logic.Health}, notice \"{(notice.gameObject.activeSelf ? notice.text : "")}\""
-                + $" | pause panel {(logic.PausePanel.activeSelf ? "shown" : "hidden")}";
+            var notice = logic.GetComponent<NotificationView>().Text;
+            game = $" | head at {FindObjectOfType<Head>().transform.position}, line of {FindObjectOfType<LineRenderer>().positionCount} points"
+                + $" | label \"{logic.ScoresLabels[0].text}\" | lives {logic.Health}, notice \"{(notice.gameObject.activeSelf ? notice.text : "")}\""
+                + $" | paused {logic.PausePanel.activeSelf}";
         }
-        Console.WriteLine($"{step}: {shown} | volume {AudioListener.volume} | saved last {PlayerPrefs.GetInt("LastScores")}, best {PlayerPrefs.GetInt("BestScores")}");
+        Console.WriteLine($"{step}: {SceneManager.GetActiveScene().name}{game} | volume {AudioListener.volume}"
+            + $" | saved last {PlayerPrefs.GetInt("LastScores")}, best {PlayerPrefs.GetInt("BestScores")}");
     }
 }

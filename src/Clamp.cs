@@ -2,9 +2,6 @@ using UnityEngine;
 
 public class Clamp : MonoBehaviour
 {
-    /// <summary>
-    /// Signed passes of the tail through this clamp, counted anew by Head each physics step.
-    /// </summary>
     public int PierceCount;
 
     bool _isScored;

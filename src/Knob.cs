@@ -2,9 +2,6 @@ using UnityEngine;
 
 public class Knob : MonoBehaviour
 {
-    /// <summary>
-    /// The largest wrap of the tail around this knob, counted anew by Head each physics step.
-    /// </summary>
     public float Degrees;
 
     bool _isScored;

@@ -24,7 +24,6 @@ public class Object
         return Awaken(copy, original);
     }
 
-    // The copy keeps the original's position as its offset from the parent.
     public static T Instantiate<T>(T original, Transform parent) where T : Object => Awaken(Source(original).Copy(parent), original);
 
     public static T FindObjectOfType<T>() => FindObjectsOfType<T>().FirstOrDefault();
@@ -91,17 +90,18 @@ public sealed class GameObject : Object
         return component;
     }
 
-    internal IEnumerable<GameObject> Hierarchy() => transform.children.SelectMany(c => c.gameObject.Hierarchy()).Prepend(this);
+    internal GameObject[] Children => scene.Where(o => o.transform.parent == transform).ToArray();
+    internal IEnumerable<GameObject> Hierarchy() => Children.SelectMany(c => c.Hierarchy()).Prepend(this);
 
-    // A copy outside the scene, with copies of the components' fields and of the children.
+    // A copy outside the scene, of the components' fields and of the children.
     internal GameObject Copy(Transform parent)
     {
         var copy = new GameObject(name) { isPrefab = true, tag = tag, activeSelf = activeSelf };
         copy.transform.Place(transform, parent);
         components.ForEach(c => copy.Add(c.Clone()));
-        foreach (var child in transform.children.ToArray())
+        foreach (var child in Children)
         {
-            child.gameObject.Copy(copy.transform).isPrefab = false;
+            child.Copy(copy.transform).isPrefab = false;
         }
         return copy;
     }
@@ -124,51 +124,31 @@ public class Component : Object
     }
 }
 
-// Position and rotation about z, each kept as an offset from the parent.
+// The position is kept as an offset from the parent; the rotation is about z, the object's own.
 public class Transform : Component
 {
     Vector3 _local;
-    float _angle;
-    Transform _parent;
-    internal readonly List<Transform> children = new List<Transform>();
 
-    public Transform parent
-    {
-        get => _parent;
-        set
-        {
-            _parent?.children.Remove(this);
-            _parent = value;
-            _parent?.children.Add(this);
-        }
-    }
-
-    float angle => (_parent ? _parent.angle : 0) + _angle;
+    public Transform parent { get; set; }
+    public Quaternion rotation { get; set; } = Quaternion.identity;
 
     public Vector3 position
     {
-        get => _parent ? _parent.position + Turn(_local, _parent.angle) : _local;
-        set => _local = _parent ? _parent.InverseTransformPoint(value) : value;
+        get => parent ? parent.position + _local : _local;
+        set => _local = parent ? value - parent.position : value;
     }
 
-    public Quaternion rotation
+    public Vector3 InverseTransformPoint(Vector3 point)
     {
-        get => Quaternion.Euler(0, 0, angle);
-        set => _angle = value.eulerAngles.z - (_parent ? _parent.angle : 0);
-    }
-
-    public Vector3 InverseTransformPoint(Vector3 point) => Turn(point - position, -angle);
-
-    static Vector3 Turn(Vector3 p, float degrees)
-    {
-        float cos = MathF.Cos(degrees * MathF.PI / 180), sin = MathF.Sin(degrees * MathF.PI / 180);
-        return new Vector3(cos * p.x - sin * p.y, sin * p.x + cos * p.y, p.z);
+        var p = point - position;
+        var radians = -rotation.eulerAngles.z * MathF.PI / 180;
+        return new Vector3(MathF.Cos(radians) * p.x - MathF.Sin(radians) * p.y, MathF.Sin(radians) * p.x + MathF.Cos(radians) * p.y, p.z);
     }
 
     internal void Place(Transform original, Transform parent)
     {
         _local = original._local;
-        _angle = original._angle;
+        rotation = original.rotation;
         this.parent = parent;
     }
 }
@@ -203,7 +183,7 @@ public sealed class Coroutine
     internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
     float _wakeTime;
 
-    // Runs to the next yield, a nested IEnumerator first to its end; false once it has ended.
+    // Runs to the next yield, a nested IEnumerator first; false once it has ended.
     internal bool Resume()
     {
         while (Time.time >= _wakeTime && stack.Count > 0)
@@ -226,8 +206,7 @@ public sealed class Coroutine
     }
 }
 
-// The host's side: each Frame advances the clocks, runs the fixed steps, the coroutines and Update,
-// then loads the scene asked for and fills it through sceneBuilder.
+// The host's side: a Frame runs the fixed steps, coroutines and Update, then loads a scene asked for.
 public static class PlayerLoop
 {
     public static Action<string> sceneBuilder;
@@ -287,8 +266,7 @@ public enum KeyCode { Escape }
 
 public static class Input
 {
-    // The host's pointer: whether button 0 is held and where it is, in pixels; PressKey presses a key
-    // for the next frame.
+    // The host holds button 0 and places the pointer, in pixels, and presses keys for the next frame.
     public static bool mouseHeld;
     public static Vector3 mousePosition;
     internal static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
@@ -307,9 +285,8 @@ public class Camera : Behaviour
 {
     public float orthographicSize = 5;
 
-    public static Camera main => GameObject.FindGameObjectsWithTag("MainCamera").Select(o => o.GetComponent<Camera>()).FirstOrDefault();
+    public static Camera main => FindObjectOfType<Camera>();
 
-    // Orthographic: the screen's height spans twice orthographicSize, centred on the camera.
     public Vector3 ScreenToWorldPoint(Vector3 point)
     {
         var unit = orthographicSize * 2 / Screen.height;
@@ -342,12 +319,10 @@ public static class Gizmos
 {
     public static Color color;
 
-    public static void DrawCube(Vector3 center, Vector3 size)
-    {
-    }
+    public static void DrawCube(Vector3 center, Vector3 size) { }
 }
 
-public enum CollisionDetectionMode2D { Discrete, Continuous }
+public enum CollisionDetectionMode2D { Discrete }
 
 // Physics parts are data alone: a body's position is its transform's, and nothing simulates them.
 public class Rigidbody2D : Component
@@ -380,7 +355,6 @@ public class DistanceJoint2D : Component
     public Rigidbody2D connectedBody;
 }
 
-// Keeps the points and gradient that it is given, and draws nothing.
 public class LineRenderer : Component
 {
     public Gradient colorGradient;

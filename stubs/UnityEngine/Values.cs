@@ -4,15 +4,9 @@ using System;
 
 namespace UnityEngine;
 
-public struct Vector2
+public struct Vector2(float x, float y)
 {
-    public float x, y;
-
-    public Vector2(float x, float y)
-    {
-        this.x = x;
-        this.y = y;
-    }
+    public float x = x, y = y;
 
     public static Vector2 one => new Vector2(1, 1);
     public float magnitude => MathF.Sqrt(x * x + y * y);
@@ -30,16 +24,9 @@ public struct Vector2
     }
 }
 
-public struct Vector3
+public struct Vector3(float x, float y, float z = 0)
 {
-    public float x, y, z;
-
-    public Vector3(float x, float y, float z = 0)
-    {
-        this.x = x;
-        this.y = y;
-        this.z = z;
-    }
+    public float x = x, y = y, z = z;
 
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
@@ -58,17 +45,9 @@ public struct Quaternion
         new Quaternion { _z = MathF.Sin(z * MathF.PI / 360), _w = MathF.Cos(z * MathF.PI / 360) };
 }
 
-public struct Color
+public struct Color(float r, float g, float b, float a = 1)
 {
-    public float r, g, b, a;
-
-    public Color(float r, float g, float b, float a = 1)
-    {
-        this.r = r;
-        this.g = g;
-        this.b = b;
-        this.a = a;
-    }
+    public float r = r, g = g, b = b, a = a;
 
     public static Color red => new Color(1, 0, 0);
     public static Color white => new Color(1, 1, 1);
@@ -106,23 +85,14 @@ public class AnimationCurve
     // Cubic Hermite between the two keys around the time, held at the first and last values.
     public float Evaluate(float time)
     {
-        var last = _keys.Length - 1;
-        if (time <= _keys[0].time)
-        {
-            return _keys[0].value;
-        }
-        if (time >= _keys[last].time)
-        {
-            return _keys[last].value;
-        }
         var i = 0;
-        while (_keys[i + 1].time <= time)
+        time = Math.Clamp(time, _keys[0].time, _keys[^1].time);
+        while (i < _keys.Length - 2 && _keys[i + 1].time <= time)
         {
             i++;
         }
-        Keyframe k0 = _keys[i], k1 = _keys[i + 1];
-        var span = k1.time - k0.time;
-        var s = (time - k0.time) / span;
+        Keyframe k0 = _keys[i], k1 = _keys[Math.Min(i + 1, _keys.Length - 1)];
+        float span = k1.time - k0.time, s = span == 0 ? 1 : (time - k0.time) / span;
         return (2 * s * s * s - 3 * s * s + 1) * k0.value + (s * s * s - 2 * s * s + s) * span * k0.outTangent
             + (3 * s * s - 2 * s * s * s) * k1.value + (s * s * s - s * s) * span * k1.inTangent;
     }
@@ -137,25 +107,13 @@ public class Gradient
     public GradientMode mode;
 }
 
-public struct GradientColorKey
+public struct GradientColorKey(Color color, float time)
 {
-    public Color color;
-    public float time;
-
-    public GradientColorKey(Color color, float time)
-    {
-        this.color = color;
-        this.time = time;
-    }
+    public Color color = color;
+    public float time = time;
 }
 
-public struct GradientAlphaKey
+public struct GradientAlphaKey(float alpha, float time)
 {
-    public float alpha, time;
-
-    public GradientAlphaKey(float alpha, float time)
-    {
-        this.alpha = alpha;
-        this.time = time;
-    }
+    public float alpha = alpha, time = time;
 }
