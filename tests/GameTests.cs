@@ -20,7 +20,7 @@ public class GameTests
 
     static T Find<T>() => Object.FindObjectOfType<T>();
     static Vector3 At<T>() where T : Component => Find<T>().transform.position;
-    static string Notice => Find<NotificationView>().Text.text;
+    static string Notice => Find<NotificationView>().Text.gameObject.activeSelf ? Find<NotificationView>().Text.text : null;
     static bool Steering => Find<HeadController>().enabled;
     static string Scene => SceneManager.GetActiveScene().name;
 
@@ -111,6 +111,8 @@ public class GameTests
         Assert.Equal(Color.red, line.colorGradient.colorKeys[0].color);
         Run(0.2f);
         Assert.Equal((Color.white, 2, "Ouch!"), (line.colorGradient.colorKeys[0].color, logic.Health, Notice));
+        Run(3);
+        Assert.Null(Notice);
     }
 
     [Fact]
