@@ -67,7 +67,7 @@ public class MainLogic : MonoBehaviour {
         // No notice when no best exists yet; the flag limits it to once per run.
         if(_bestScores > 0 && Scores > _bestScores && !_isNewRecord)
         {
-            GetComponent<NotificationView>().ShowNotify("New record!", new Color(0, 173, 255), 3);
+            GetComponent<NotificationView>().ShowNotify("New record!", new Color(0, 173f / 255f, 1), 3);
             _isNewRecord = true;
         }
 
@@ -83,6 +83,7 @@ public class MainLogic : MonoBehaviour {
     }
 
     public void Pause() {
+        if (Health <= 0) return;
         Time.timeScale = 0;
         PausePanel.SetActive(true);
         // Its Update still runs at timeScale 0, so input is stopped by disabling it.
@@ -134,7 +135,7 @@ public class MainLogic : MonoBehaviour {
         {
             HealthObjects[Health].SetActive(true);
             Health++;
-            GetComponent<NotificationView>().ShowNotify("+1 HP", new Color(0, 143, 255), 3);
+            GetComponent<NotificationView>().ShowNotify("+1 HP", new Color(0, 143f / 255f, 1), 3);
         }
     }
 

@@ -147,6 +147,9 @@ public class GameTests
             logic.Mistake();
             Assert.Equal((0f, true, false), (Time.timeScale, logic.FinishPanel.activeSelf, Steering));
             Assert.Equal((150, System.Math.Max(best, 150), best < 150), (PlayerPrefs.GetInt("LastScores"), PlayerPrefs.GetInt("BestScores"), logic.NewRecordText.activeSelf));
+            Input.PressKey(KeyCode.Escape);
+            Run(0.02f);
+            Assert.False(logic.PausePanel.activeSelf);
         }
     }
 
