@@ -115,14 +115,14 @@ public class Head : MonoBehaviour
 
         Clamp lastClamp = null;
         bool isUp = false;
-        GameObject lastCollisionTail = null;
+        GameObject lastCollisionObject = null;
         Vector2 lastVectorBetweenTails = Vector2.one;
         var sumAngleAll = 0f;
 
         // Starts at 1 because the clamp side test reads the previous link.
         for (int i = 1; i < _tails.Count; i++)
         {
-            var currentTail = _tails[i].GetComponent<Tail>();
+            var currentTail = _tails[i];
 
             if (currentTail.TriggerCollider)
             {
@@ -161,18 +161,18 @@ public class Head : MonoBehaviour
 
                 // A new body restarts the wrap sum; consecutive links touching one body add up the
                 // angle turned.
-                if (lastCollisionTail != currentTail.CollisionBody.gameObject)
+                if (lastCollisionObject != currentTail.CollisionBody.gameObject)
                 {
                     sumAngleAll = 0;
                     lastVectorBetweenTails = vectorBetweenTails;
-                    lastCollisionTail = currentTail.CollisionBody.gameObject;
+                    lastCollisionObject = currentTail.CollisionBody.gameObject;
                 }
                 else
                 {
                     sumAngleAll += Vector2.Angle(vectorBetweenTails, lastVectorBetweenTails);
                     lastVectorBetweenTails = vectorBetweenTails;
 
-                    var knob = lastCollisionTail.GetComponent<Knob>();
+                    var knob = lastCollisionObject.GetComponent<Knob>();
                     if (knob)
                     {
                         // Keeps the largest wrap seen, so a second shorter contact run on the same
@@ -185,13 +185,13 @@ public class Head : MonoBehaviour
             else
             {
                 sumAngleAll = 0;
-                lastCollisionTail = null;
+                lastCollisionObject = null;
             }
         }
         // The last 20 links never harm jellyfish; with fewer than 21 links none do.
         for (int i = 0; i < _tails.Count - 20; i++)
         {
-            var currentTail = _tails[i].GetComponent<Tail>();
+            var currentTail = _tails[i];
 
             if (currentTail.TriggerCollider)
             {
@@ -262,18 +262,18 @@ public class Head : MonoBehaviour
     void Stabilization()
     {
         var lastPos = _tails[0].transform.position;
-        var sumDistanse = 0f;
+        var sumDistance = 0f;
         for (int i = 0; i < _tails.Count; i++)
         {
             var pos = _tails[i].transform.position;
-            sumDistanse += Vector2.Distance(lastPos, pos);
+            sumDistance += Vector2.Distance(lastPos, pos);
 
             // Keys are timed by arc length along the chain, so evaluating at distance s gives the
             // point s along the tail.
-            _tailFramesX[i].time = sumDistanse;
+            _tailFramesX[i].time = sumDistance;
             _tailFramesX[i].value = pos.x;
 
-            _tailFramesY[i].time = sumDistanse;
+            _tailFramesY[i].time = sumDistance;
             _tailFramesY[i].value = pos.y;
 
             lastPos = pos;
