@@ -87,15 +87,13 @@ public class MainLogic : MonoBehaviour {
         Time.timeScale = 0;
         PausePanel.SetActive(true);
         // Its Update still runs at timeScale 0, so input is stopped by disabling it.
-        HeadController headController = FindObjectOfType<HeadController>();
-        headController.enabled = false;
+        FindObjectOfType<HeadController>().enabled = false;
     }
 
     public void Resume() {
         Time.timeScale = 1;
         PausePanel.SetActive(false);
-        HeadController headController = FindObjectOfType<HeadController>();
-        headController.enabled = true;
+        FindObjectOfType<HeadController>().enabled = true;
     }
 
     public void Back() {
@@ -118,8 +116,7 @@ public class MainLogic : MonoBehaviour {
     void GameOver() {
         Time.timeScale = 0;
         FinishPanel.SetActive(true);
-        HeadController headController = FindObjectOfType<HeadController>();
-        headController.enabled = false;
+        FindObjectOfType<HeadController>().enabled = false;
         PlayerPrefs.SetInt("LastScores", Scores);
         if(PlayerPrefs.GetInt("BestScores") < Scores)
         {
