@@ -18,12 +18,9 @@ public class Actions : MonoBehaviour {
         Application.Quit();
     }
 
-    /// <summary>
-    /// enable means muted: IsMute stores 1 and the volume drops to 0.
-    /// </summary>
-    public void SetVolume(bool enable) {
-        PlayerPrefs.SetInt("IsMute", enable ? 1 : 0);
-        AudioListener.volume = enable ? 0 : 1;
+    public void SetVolume(bool mute) {
+        PlayerPrefs.SetInt("IsMute", mute ? 1 : 0);
+        AudioListener.volume = mute ? 0 : 1;
     }
 
     static class CoroutineUtil
