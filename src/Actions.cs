@@ -4,10 +4,10 @@ using UnityEngine.SceneManagement;
 
 public class Actions : MonoBehaviour {
     public void LoadScene(string name) {
-        StartCoroutine(LoadSceneQ(name));
+        StartCoroutine(LoadSceneAfterDelay(name));
     }
 
-    IEnumerator LoadSceneQ(string name) {
+    IEnumerator LoadSceneAfterDelay(string name) {
         // Real time keeps counting when timeScale is 0, so the delay still ends in a paused game.
         yield return CoroutineUtil.WaitForRealSeconds(0.2f);
         SceneManager.LoadScene(name);

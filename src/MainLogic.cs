@@ -103,10 +103,10 @@ public class MainLogic : MonoBehaviour {
             PlayerPrefs.SetInt("BestScores", Scores);
             NewRecordText.SetActive(true);
         }
-        StartCoroutine(LoadSceneQ("MenuScene"));
+        StartCoroutine(LoadSceneAfterDelay("MenuScene"));
     }
 
-    IEnumerator LoadSceneQ(string name)
+    IEnumerator LoadSceneAfterDelay(string name)
     {
         yield return CoroutineUtil.WaitForRealSeconds(0.2f);
         SceneManager.LoadScene(name);
